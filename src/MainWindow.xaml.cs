@@ -18,7 +18,7 @@ using Scorerol.io.@file.common;
 using Scorerol.io.music;
 using Scorerol.service.generalStatus;
 using System.Windows.Threading;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace Scorerol
 {

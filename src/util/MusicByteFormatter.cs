@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.io.music;
 using Scorerol.ui.common.callBack;
-using Scorerol.ui.role.mainScore;
-using Scorerol.ui.role.nox;
-using Scorerol.ui.role.tool;
 using Scorerol.util.converter.scrlToMIDI.signals;
 using Scorerol.service.music;
 

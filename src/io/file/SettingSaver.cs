@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.dataStore.settingDto;
 using Scorerol.io.file.common;
 using Scorerol.service.generalStatus;

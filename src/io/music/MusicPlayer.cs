@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Threading;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.dataStore.settingDto;
 using Scorerol.io.music.midi.dto;
 using Scorerol.io.music.midi.dto.comparer;

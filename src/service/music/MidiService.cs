@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Scorerol.dataStore;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 
 namespace Scorerol.service.music
 {

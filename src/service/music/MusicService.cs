@@ -6,7 +6,7 @@ namespace Scorerol.service.music
     using System.Windows;
     using System.Data;
     using Scorerol.dataStore;
-    using Scorerol.dataStore.MusicDb;
+    using static Scorerol.dataStore.MusicDb;
 
     /// <summary>
     /// Shared queries over StaticStore.DbInstance. A bar covers START_TIMING up to but not

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Scorerol.dataStore;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.service.generalStatus;
 using Scorerol.ui.common.callBack;
 

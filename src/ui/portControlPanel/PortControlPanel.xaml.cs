@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.io.file;
 using Scorerol.io.music;
 using Scorerol.service.generalStatus;

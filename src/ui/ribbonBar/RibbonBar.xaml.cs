@@ -55,7 +55,7 @@ namespace Scorerol.ui.ribbonBar
             List<String> languageNameList = TextLoader.LanguageNameList;
             for (int i = 0; i < languageKeyList.Count; i++)
             {
-                Microsoft.Windows.Controls.Ribbon.RibbonApplicationMenuItem item = new Microsoft.Windows.Controls.Ribbon.RibbonApplicationMenuItem();
+                System.Windows.Controls.Ribbon.RibbonApplicationMenuItem item = new System.Windows.Controls.Ribbon.RibbonApplicationMenuItem();
                 item.IsCheckable = true;
                 // Each item's Name holds the language key; languageMenu_Click and RefreshLanguage
                 // read it back. The two lists are indexed together, so they must have equal length
@@ -103,7 +103,7 @@ namespace Scorerol.ui.ribbonBar
         {
             // OriginalSource is used because the click bubbles up from the generated language
             // item.
-            Microsoft.Windows.Controls.Ribbon.RibbonApplicationMenuItem item = (Microsoft.Windows.Controls.Ribbon.RibbonApplicationMenuItem)e.OriginalSource;
+            System.Windows.Controls.Ribbon.RibbonApplicationMenuItem item = (System.Windows.Controls.Ribbon.RibbonApplicationMenuItem)e.OriginalSource;
             String key = item.Name;
             GeneralStatusService.SetLanguage(key);
         }
@@ -158,7 +158,7 @@ namespace Scorerol.ui.ribbonBar
         {
             // 言語メニュー
             ItemCollection itemColection = this.languageMenu.Items;
-            foreach (Microsoft.Windows.Controls.Ribbon.RibbonMenuItem item in itemColection)
+            foreach (System.Windows.Controls.Ribbon.RibbonMenuItem item in itemColection)
             {
                 item.IsChecked = item.Name == GeneralStatusService.GetLanguage();
             }

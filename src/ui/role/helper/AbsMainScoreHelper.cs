@@ -1,6 +1,6 @@
 using Scorerol.common;
 using Scorerol.dataStore;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.dataStore.settingDto;
 using Scorerol.io.music;
 using Scorerol.service.generalStatus;

@@ -1,5 +1,5 @@
 using Scorerol.common;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.service.generalStatus;
 using Scorerol.service.music;
 using System.Collections.Generic;

@@ -7,7 +7,8 @@ using System.Windows;
 using System.Windows.Input;
 using Scorerol.service.generalStatus;
 using Scorerol.common;
-using Scorerol.dataStore.MusicDb;
+using Scorerol.dataStore;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.service.music;
 using Scorerol.util;
 
@@ -128,7 +129,7 @@ namespace Scorerol.ui.role.helper
 
             // 左クリック状態でかつ、Selecterの状態になってなく、ClickProcessedがfalseならnoteを描く
             if (Mouse.LeftButton == MouseButtonState.Pressed &&
-                GeneralStatusService.GetCursorMode() == CursorMode.Writer &&
+                GeneralStatusService.GetCursorMode() == CursorMode.None &&
                 cnv.IsMouseOver &&
                 cnv.IsMouseCaptured)
 

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Scorerol.dataStore;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.dataStore.settingDto;
 using Scorerol.io.music;
 using Scorerol.service.generalStatus;

@@ -1,6 +1,6 @@
 using System;
 using Scorerol.io.music.midi.dto;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.service.music;
 
 namespace Scorerol.io.music.midi.dto{

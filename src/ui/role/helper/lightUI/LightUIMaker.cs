@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using System.Windows;
 
 namespace Scorerol.ui.role.helper.lightUI{

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Media;
 using Scorerol.common;
 using Scorerol.dataStore;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 using Scorerol.dataStore.settingDto;
 using Scorerol.service.music;
 using Shape = System.Windows.Shapes.Shape;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 
 namespace Scorerol.util.converter.scrlToMIDI.signals {
   public class MidiMachineSignal:AbsSMFSignal {

@@ -1,4 +1,4 @@
-using Scorerol.dataStore.MusicDb;
+using static Scorerol.dataStore.MusicDb;
 
 namespace Scorerol.util.converter.scrlToMIDI.signals
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Scorerol.dataStore.musicDto;
 
 namespace Scorerol.util.converter.scrlToMIDI.signals {
     public class SignalComparator : IComparer<AbsSMFSignal> {
