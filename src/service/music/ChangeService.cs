@@ -71,6 +71,9 @@ namespace Scorerol.service.music
         {
             // Dbを新規生成
             StaticStore.DbInstance = new MusicDb();
+            // 前の曲へはUndoで戻れないように履歴をクリアしておく
+            StaticStore.History.Clear();
+            StaticStore.NextUndoPointer = -1;
 
             // デフォルトトラックを代入
             for (int i = 0; i < 10; ++i)
