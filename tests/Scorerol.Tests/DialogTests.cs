@@ -1,0 +1,97 @@
+using System.Linq;
+using System.Windows.Forms;
+using Scorerol.dataStore;
+using Scorerol.io.file;
+using Scorerol.service.generalStatus;
+using Scorerol.service.music;
+using Scorerol.ui.common.callBack;
+using Scorerol.ui.instrumentSetting;
+using Scorerol.ui.musicSetting;
+using Scorerol.ui.valueChanger;
+using Xunit;
+
+namespace Scorerol.Tests
+{
+    /// <summary>
+    /// Jobs 12, 20 and 22 through the OK of their Windows Forms dialogs.
+    /// </summary>
+    public class DialogTests : TestApp
+    {
+        private static T control<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        [Fact]
+        public void ValueChangerFixesTheVelocityOfTheSelectedNotes()
+        {
+            MusicDb.NOTERow selected = AddNote(0, 0, 144, 60);
+            MusicDb.NOTERow other = AddNote(0, 144, 288, 62);
+            selected.IS_SELECTED = true;
+            ChangeService.Commit();
+
+            ValueChanger form = new ValueChanger();
+            form.Show();
+            control<TextBox>(form, "valueBox").Text = "64";
+            control<RadioButton>(form, "fixRadio").Checked = true;
+            form.AcceptButton.PerformClick();
+
+            Assert.Equal(64, selected.VELOCITY);
+            Assert.Equal(100, other.VELOCITY);
+            Assert.True(HistoryService.CanUndo());
+            Assert.True(form.IsDisposed);
+        }
+
+        [Fact]
+        public void SysExPanelWritesTheSongsSysExAndSendsItOnReset()
+        {
+            MusicDb.SYSEXDataTable table = DisplayService.GetSysExTableCopy();
+            foreach (string cmd in new[] { "1 F0 7E 7F 09 01 F7", "3 F0 43 10 4C 00 00 7E 00 F7" })
+            {
+                MusicDb.SYSEXRow row = table.NewSYSEXRow();
+                row.ORDER = table.Rows.Count;
+                row.TRACK_NUMBER = int.Parse(cmd.Substring(0, 1));
+                row.CMD_STR = cmd.Substring(2);
+                table.AddSYSEXRow(row);
+            }
+            ChangeService.UpdateSysExTable(table);
+            ChangeService.ChangePort(2, "Stand-in MIDI Out 2");
+
+            SysExUsePanel form = new SysExUsePanel();
+            form.Show();
+            DataGridView grid = control<DataGridView>(form, "sysExGrid");
+            grid.ClearSelection();
+            grid.Rows[0].Selected = true;
+            control<Button>(form, "deleteButton").PerformClick();
+            form.AcceptButton.PerformClick();
+
+            Assert.Equal("3 F0 43 10 4C 00 00 7E 00 F7", StaticStore.DbInstance.SYSEX.Select(s => s.TRACK_NUMBER + " " + s.CMD_STR).Single());
+            Assert.True(HistoryService.CanUndo());
+            Assert.Contains("1 F0 43 10 4C 00 00 7E 00 F7", SentMidi());
+            Assert.DoesNotContain("0 F0 7E 7F 09 01 F7", SentMidi().Skip(2));
+        }
+
+        [Fact]
+        public void InstrumentSettingMapsAPortToAnInstrumentFile()
+        {
+            using (new KeptSettings())
+            {
+                int refreshed = 0;
+                VisualCallBackManager.CallBackFunc count = () => refreshed++;
+                VisualCallBackManager.Add(VisualCallBackManager.Keys.RefreshChSetting, count);
+
+                InstrumentSetting form = new InstrumentSetting();
+                form.Show();
+                DataGridView grid = control<DataGridView>(form, "portGrid");
+                Assert.Equal(new[] { "Stand-in MIDI Out 1", "Stand-in MIDI Out 2" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+                grid.Rows[1].Cells[1].Value = "GM.xls";
+                form.AcceptButton.PerformClick();
+                VisualCallBackManager.Remove(VisualCallBackManager.Keys.RefreshChSetting, count);
+
+                Assert.Equal("GM.xls", SettingLoader.ReadInstrumentFileMapping()["Stand-in MIDI Out 2"]);
+                Assert.False(SettingLoader.ReadInstrumentFileMapping().ContainsKey("Stand-in MIDI Out 1"));
+                Assert.Equal(1, refreshed);
+            }
+        }
+    }
+}
