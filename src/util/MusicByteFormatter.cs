@@ -106,13 +106,13 @@ namespace Scorerol.util
                     HarmoneySignal harmoneySignal = new HarmoneySignal(bar.START_TIMING, bar.HARMONEY);
                     conductorSignal.Signals.Add(harmoneySignal);
                 }
-                //Tempoの情報を追加
-                List<dataStore.MusicDb.EFFECTRow> tempos = MidiService.GetTempo();
-                foreach (dataStore.MusicDb.EFFECTRow tempo in tempos)
-                {
-                    TempoSignal tempoSignal = new TempoSignal(tempo.TIMING, tempo.VALUE);
-                    conductorSignal.Signals.Add(tempoSignal);
-                }
+            }
+            //Tempoの情報を追加
+            List<dataStore.MusicDb.EFFECTRow> tempos = MidiService.GetTempo();
+            foreach (dataStore.MusicDb.EFFECTRow tempo in tempos)
+            {
+                TempoSignal tempoSignal = new TempoSignal(tempo.TIMING, tempo.VALUE);
+                conductorSignal.Signals.Add(tempoSignal);
             }
             return conductorSignal;
         }

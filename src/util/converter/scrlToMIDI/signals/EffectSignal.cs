@@ -29,9 +29,11 @@ namespace Scorerol.util.converter.scrlToMIDI.signals {
             ByteList.Add((byte)(0xB0+ch));
             ByteList.Add((byte)(evt.EFFECT_NUMBER));
             ByteList.Add(left);
+            // A zero delta time separates the two control changes, as in InstSignal.
+            ByteList.Add(0x00);
             ByteList.Add((byte)(0xB0+ch));
-            // The low part goes to the controller whose number is 30 higher.
-            ByteList.Add((byte)(evt.EFFECT_NUMBER+30));
+            // The low part goes to the controller whose number is 32 higher, as playback sends it.
+            ByteList.Add((byte)(evt.EFFECT_NUMBER+32));
             ByteList.Add(right);
           } else {
             ByteList.Add((byte)(0xB0+ch));

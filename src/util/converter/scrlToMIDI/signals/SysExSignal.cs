@@ -20,6 +20,10 @@ namespace Scorerol.util.converter.scrlToMIDI.signals
                 cmdbyte[i] = System.Convert.ToByte(array[i], 16);
             }
             ByteList.AddRange(cmdbyte);
+            // In a MIDI file F0 is followed by the count of the bytes after it. Commands are short
+            // (the registry takes 38 characters), so the count is one byte of a variable-length
+            // quantity.
+            ByteList.Insert(1, (byte)(cmdbyte.Length - 1));
         }
 
         public override int GetPriority()
