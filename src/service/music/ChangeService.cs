@@ -242,7 +242,7 @@ namespace Scorerol.service.music
                 // The direction is chosen once, before moving. If another note spans this note's
                 // end, the note slides left; otherwise it slides right. The note moves one tick at
                 // a time until no conflict remains, and its duration is preserved.
-                bool flg = checkRightConflict(note.NOTE_ON_TIMING, note.NOTE_OFF_TIMING, note.KEY, note.TRACK_NUMBER, note.CHROMATIC_TYPE);
+                bool flg = checkRightConflict(note.NOTE_ON_TIMING, note.NOTE_OFF_TIMING, note.KEY, note.TRACK_NUMBER, note.NID, note.CHROMATIC_TYPE);
 
                 while (hasConflict(note.NOTE_ON_TIMING, note.NOTE_OFF_TIMING, note.KEY, note.TRACK_NUMBER, note.NID, note.CHROMATIC_TYPE))
                 {
@@ -302,12 +302,12 @@ namespace Scorerol.service.music
         /// <param name="noteNum"></param>
         /// <param name="trackNum"></param>
         /// <returns></returns>
-        private static bool checkRightConflict(int startTiming, int endTiming, int noteNum, int trackNum, int chromatic)
+        private static bool checkRightConflict(int startTiming, int endTiming, int noteNum, int trackNum, long nid, int chromatic)
         {
-            // 同じトラック、同じ音階
+            // IDが違う音のうち、同じトラック、同じ音階
             var notesQuery
                 = from note in StaticStore.DbInstance.NOTE
-                  where note.TRACK_NUMBER == trackNum && note.KEY -  note.CHROMATIC_TYPE == noteNum - chromatic
+                  where note.TRACK_NUMBER == trackNum && note.KEY -  note.CHROMATIC_TYPE == noteNum - chromatic && note.NID != nid
 
                   && (
                           // 音符始点が自身の終端前   
