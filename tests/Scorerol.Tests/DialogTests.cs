@@ -13,7 +13,7 @@ using Xunit;
 namespace Scorerol.Tests
 {
     /// <summary>
-    /// Jobs 12, 20 and 22 through the OK of their Windows Forms dialogs.
+    /// Jobs 12, 20, 22 and 24 through their Windows Forms dialogs.
     /// </summary>
     public class DialogTests : TestApp
     {
@@ -92,6 +92,19 @@ namespace Scorerol.Tests
                 Assert.False(SettingLoader.ReadInstrumentFileMapping().ContainsKey("Stand-in MIDI Out 1"));
                 Assert.Equal(1, refreshed);
             }
+        }
+        [Fact]
+        public void AboutBoxShowsTheProgramAndTheHelpPageIsThere()
+        {
+            ui.softwareInfo.SoftwareInfo form = new ui.softwareInfo.SoftwareInfo();
+            form.Show();
+
+            Assert.Equal("About Scorerol", form.Text);
+            Assert.StartsWith("Scorerol" + System.Environment.NewLine + "Version: ", control<Label>(form, "label").Text);
+            Assert.Null(control<PictureBox>(form, "pictureBox").Image);
+            form.AcceptButton.PerformClick();
+            Assert.True(form.IsDisposed);
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Folder, "resource", "help", "index.html")));
         }
     }
 }

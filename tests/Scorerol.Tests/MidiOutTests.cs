@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Threading;
 using Scorerol.dataStore;
 using Scorerol.io.music;
+using Scorerol.service.generalStatus;
 using Scorerol.service.music;
 using Xunit;
 
@@ -58,6 +59,23 @@ namespace Scorerol.Tests
             }, sent.Take(18));
             Assert.Equal(4 + 10 * 7, sent.Count);
             Assert.Equal("0 B9 5B 28", sent.Last());
+        }
+
+        [Fact]
+        public void NotePreviewSoundsOnTheSelectedTracksPortAndChannel()
+        {
+            ChangeService.ChangePort(4, "Stand-in MIDI Out 2");
+            GeneralStatusService.SetSelectedTrackNumber(4);
+
+            // As MainScore.doSound and StopSound on a right drag.
+            MusicDb.TRACKRow track = MusicServiceBase.GetTrack(GeneralStatusService.GetSelectedTrackNumber());
+            byte port = GeneralStatusService.GetPortNumber(track.PORT_NAME);
+            MIDIFacade.SoundSingleNote(port, track.CH, 62, 100);
+            MIDIFacade.StopSingleNote(port, track.CH, 62, 100);
+
+            Assert.Equal(new[] { "1 94 3E 64", "1 84 3E 64" }, SentMidi());
+            // A port that is gone plays on the first one.
+            Assert.Equal(0, GeneralStatusService.GetPortNumber("gone"));
         }
 
         [Fact]

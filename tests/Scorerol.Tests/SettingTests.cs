@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Scorerol.dataStore.settingDto;
 using Scorerol.io.file;
 using Scorerol.service.generalStatus;
 using Scorerol.ui.common.callBack;
@@ -97,6 +99,41 @@ namespace Scorerol.Tests
                 Assert.Equal(5760d * 0.8 * 0.8, GeneralStatusService.GetTimingScope(), 6);
             }
             GeneralStatusService.SetLanguage("en");
+            SettingLoader.LoadEventCatalog();
+        }
+        [Fact]
+        public void SysExRegistryIsSavedAndReadBack()
+        {
+            using (new KeptSettings())
+            {
+                SettingSaver.SaveSysEx(new List<SysExCatalog>()
+                {
+                    new SysExCatalog() { NameTag = "Reset", Command = new[] { "F0", "7E", "7F", "09", "01", "F7" } },
+                    new SysExCatalog() { NameTag = "Empty", Command = new string[0] },
+                });
+                Assert.True(SettingLoader.LoadSysEx());
+
+                // A name with no command is not read back.
+                Assert.Equal("Reset|F0 7E 7F 09 01 F7", string.Join(",", GeneralStatusService.GetSysExCatalog().Select(c => c.NameTag + "|" + string.Join(" ", c.Command))));
+            }
+            SettingLoader.LoadSysEx();
+        }
+
+        [Fact]
+        public void EffectRegistryAddsUserControllersAndKeepsTheSelection()
+        {
+            using (new KeptSettings())
+            {
+                GeneralStatusService.SetSelectedEffect(GeneralStatusService.GetEventCatalog()[1]);
+                SettingSaver.SaveEffect(new List<MIDIEventCatalog>() { new MIDIEventCatalog() { Name = "Breath", ControlNumber = 2, UseHighPrecision = true } });
+                SettingLoader.LoadEventCatalog();
+
+                MIDIEventCatalog added = GeneralStatusService.GetEventCatalog().Last();
+                Assert.Equal(11, GeneralStatusService.GetEventCatalog().Count);
+                Assert.Equal("Breath 2 True True", added.Name + " " + added.ControlNumber + " " + added.UseHighPrecision + " " + added.IsUserAdded);
+                // The selection moves to the same controller of the rebuilt catalog.
+                Assert.Same(GeneralStatusService.GetEventCatalog()[1], GeneralStatusService.GetSelectedEffect());
+            }
             SettingLoader.LoadEventCatalog();
         }
     }

@@ -93,5 +93,44 @@ namespace Scorerol.Tests
             // Notes written after an undo get ids that no note of the history has.
             Assert.Equal(2, StaticStore.History.Last().NOTE.Select(n => n.NID).Distinct().Count());
         }
+        [Fact]
+        public void CommitDropsNotesBeforeTheStartAndFitsTheBarsToTheSong()
+        {
+            AddNote(0, -100, 44, 60);
+            AddNote(0, 2000, 2100, 62);
+            ChangeService.Commit();
+            Assert.Equal(2000, StaticStore.DbInstance.NOTE.Single().NOTE_ON_TIMING);
+            Assert.Equal(new[] { -576, 0, 576, 1152, 1728 }, StaticStore.DbInstance.BAR.Select(b => b.START_TIMING));
+
+            // Empty bars after the song are dropped, but not those up to the last meter change.
+            ChangeService.DeleteNotes(StaticStore.DbInstance.NOTE.ToList());
+            ChangeService.Commit();
+            Assert.Equal(new[] { -576, 0, 576 }, StaticStore.DbInstance.BAR.Select(b => b.START_TIMING));
+            AddNote(0, 2000, 2100, 62);
+            ChangeService.ChangeMetronome(1152, 3, 4);
+            ChangeService.DeleteNotes(StaticStore.DbInstance.NOTE.ToList());
+            ChangeService.Commit();
+            Assert.Equal(new[] { -576, 0, 576, 1152 }, StaticStore.DbInstance.BAR.Select(b => b.START_TIMING));
+        }
+
+        [Fact]
+        public void HistoryKeepsTheLast500Steps()
+        {
+            for (int i = 0; i < 500; i++)
+            {
+                ChangeService.ChangeInitTempo(i + 1);
+                ChangeService.Commit();
+            }
+            Assert.Equal(500, StaticStore.History.Count);
+            Assert.Equal(499, StaticStore.NextUndoPointer);
+
+            while (HistoryService.CanUndo())
+            {
+                HistoryService.Undo();
+            }
+            Assert.Equal(1, MusicServiceBase.GetInitTempo());
+            // The song as it was before the oldest kept step is gone, so it is not the saved one.
+            Assert.False(HistoryService.IsfileClosable());
+        }
     }
 }

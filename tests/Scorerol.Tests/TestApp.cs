@@ -23,6 +23,7 @@ namespace Scorerol.Tests
         public static readonly string Folder = Path.GetDirectoryName(typeof(TestApp).Assembly.Location);
         private static readonly string midiLog = Path.Combine(Path.GetTempPath(), "scorerol-midi-" + Guid.NewGuid() + ".log");
         private static bool started;
+        private static bool shortcutsAdded;
 
         protected TestApp()
         {
@@ -59,6 +60,20 @@ namespace Scorerol.Tests
         protected static List<string> SentMidi()
         {
             return File.Exists(midiLog) ? new List<string>(File.ReadAllLines(midiLog)) : new List<string>();
+        }
+
+        /// <summary>
+        /// A key as MainWindow.Window_KeyDown hands it to the shortcut commands.
+        /// </summary>
+        protected static void Press(System.Windows.Input.Key key, bool withCtrl = false)
+        {
+            if (!shortcutsAdded)
+            {
+                util.ShortcutKeyCallBack.AddDefaultCmds();
+                shortcutsAdded = true;
+            }
+            Assert.True(util.ShortcutKeyCallBack.HasCmd(key, withCtrl));
+            util.ShortcutKeyCallBack.DoCmd(key, withCtrl);
         }
 
         protected static MusicDb.NOTERow AddNote(int track, int on, int off, int key, int velocity = 100)
