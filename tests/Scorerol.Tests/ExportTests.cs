@@ -4,7 +4,6 @@ using System.Linq;
 using NAudio.Midi;
 using Scorerol.dataStore;
 using Scorerol.dataStore.settingDto;
-using Scorerol.io.file;
 using Scorerol.io.file.common;
 using Scorerol.service.generalStatus;
 using Scorerol.service.music;
@@ -68,7 +67,6 @@ namespace Scorerol.Tests
             FileSaver.SaveToBinaryFile(MusicByteFormatter.ConvertToByte(), path);
             MidiFile file = new MidiFile(path, true);
             File.Delete(path);
-            SettingLoader.LoadEventCatalog();
 
             Assert.Equal(1, file.FileFormat);
             Assert.Equal(144, file.DeltaTicksPerQuarterNote);

@@ -98,8 +98,6 @@ namespace Scorerol.Tests
                 Assert.Equal(2, GeneralStatusService.GetHorizontalScale());
                 Assert.Equal(5760d * 0.8 * 0.8, GeneralStatusService.GetTimingScope(), 6);
             }
-            GeneralStatusService.SetLanguage("en");
-            SettingLoader.LoadEventCatalog();
         }
         [Fact]
         public void SysExRegistryIsSavedAndReadBack()
@@ -116,7 +114,6 @@ namespace Scorerol.Tests
                 // A name with no command is not read back.
                 Assert.Equal("Reset|F0 7E 7F 09 01 F7", string.Join(",", GeneralStatusService.GetSysExCatalog().Select(c => c.NameTag + "|" + string.Join(" ", c.Command))));
             }
-            SettingLoader.LoadSysEx();
         }
 
         [Fact]
@@ -134,7 +131,6 @@ namespace Scorerol.Tests
                 // The selection moves to the same controller of the rebuilt catalog.
                 Assert.Same(GeneralStatusService.GetEventCatalog()[1], GeneralStatusService.GetSelectedEffect());
             }
-            SettingLoader.LoadEventCatalog();
         }
     }
 }

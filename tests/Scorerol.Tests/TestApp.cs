@@ -32,14 +32,14 @@ namespace Scorerol.Tests
             {
                 Environment.SetEnvironmentVariable("SCOREROL_MIDI_LOG", midiLog);
                 TextLoader.SetUpLanguageList();
-                GeneralStatusService.SetLanguage("en");
                 MIDIFacade.RefreshPortList();
                 GeneralStatusService.SetPortCatalog(MIDIFacade.GetPortInfo());
                 MIDIFacade.OpenAllPort();
-                SettingLoader.LoadEventCatalog();
-                SettingLoader.LoadSysEx();
                 started = true;
             }
+            GeneralStatusService.SetLanguage("en");
+            SettingLoader.LoadEventCatalog();
+            SettingLoader.LoadSysEx();
             MIDIPortCatalog port = MIDIFacade.GetPortInfo()[0];
             ChangeService.NewMusic(port.Name, port.Instruments[0]);
             GeneralStatusService.SetSelectedTrackNumber(0);
