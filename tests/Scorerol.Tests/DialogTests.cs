@@ -45,16 +45,7 @@ namespace Scorerol.Tests
         [Fact]
         public void SysExPanelWritesTheSongsSysExAndSendsItOnReset()
         {
-            MusicDb.SYSEXDataTable table = DisplayService.GetSysExTableCopy();
-            foreach (string cmd in new[] { "1 F0 7E 7F 09 01 F7", "3 F0 43 10 4C 00 00 7E 00 F7" })
-            {
-                MusicDb.SYSEXRow row = table.NewSYSEXRow();
-                row.ORDER = table.Rows.Count;
-                row.TRACK_NUMBER = int.Parse(cmd.Substring(0, 1));
-                row.CMD_STR = cmd.Substring(2);
-                table.AddSYSEXRow(row);
-            }
-            ChangeService.UpdateSysExTable(table);
+            SetSongSysEx("1 F0 7E 7F 09 01 F7", "3 F0 43 10 4C 00 00 7E 00 F7");
             ChangeService.ChangePort(2, "Stand-in MIDI Out 2");
 
             SysExUsePanel form = new SysExUsePanel();

@@ -54,13 +54,7 @@ namespace Scorerol.Tests
             ChangeService.ChangeEffect(0, 576, 60, 0, -3);
             ChangeService.ChangeHarmoney(0, 2);
             ChangeService.ChangeMetronome(576, 3, 4);
-            MusicDb.SYSEXDataTable sysEx = DisplayService.GetSysExTableCopy();
-            MusicDb.SYSEXRow row = sysEx.NewSYSEXRow();
-            row.ORDER = 0;
-            row.TRACK_NUMBER = 3;
-            row.CMD_STR = "F0 43 10 4C 00 00 7E 00 F7";
-            sysEx.AddSYSEXRow(row);
-            ChangeService.UpdateSysExTable(sysEx);
+            SetSongSysEx("3 F0 43 10 4C 00 00 7E 00 F7");
             ChangeService.Commit();
 
             string path = Path.Combine(Path.GetTempPath(), "export-" + System.Guid.NewGuid() + ".mid");

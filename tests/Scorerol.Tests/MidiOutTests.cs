@@ -35,16 +35,7 @@ namespace Scorerol.Tests
             ChangeService.ChangeVolume(1, 90);
             ChangeService.ChangeChorus(1, 5);
             ChangeService.ChangeReverb(1, 6);
-            MusicDb.SYSEXDataTable sysEx = DisplayService.GetSysExTableCopy();
-            foreach (string cmd in new[] { "2 F0 43 10 4C 00 00 7E 00 F7", "1 F0 41 10 42 12 40 00 7F 00 41 F7" })
-            {
-                MusicDb.SYSEXRow row = sysEx.NewSYSEXRow();
-                row.ORDER = sysEx.Rows.Count;
-                row.TRACK_NUMBER = int.Parse(cmd.Substring(0, 1));
-                row.CMD_STR = cmd.Substring(2);
-                sysEx.AddSYSEXRow(row);
-            }
-            ChangeService.UpdateSysExTable(sysEx);
+            SetSongSysEx("2 F0 43 10 4C 00 00 7E 00 F7", "1 F0 41 10 42 12 40 00 7F 00 41 F7");
 
             MIDIFacade.RefreshAll();
 

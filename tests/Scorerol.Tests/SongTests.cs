@@ -34,13 +34,7 @@ namespace Scorerol.Tests
             AddNote(3, 576, 720, 64, 90);
             ChangeService.ChangeEffect(0, 288, 40, 3, 7);
             ChangeService.ChangeCh(3, 9);
-            MusicDb.SYSEXDataTable sysEx = DisplayService.GetSysExTableCopy();
-            MusicDb.SYSEXRow row = sysEx.NewSYSEXRow();
-            row.ORDER = 0;
-            row.TRACK_NUMBER = 4;
-            row.CMD_STR = "F0 7E 7F 09 01 F7";
-            sysEx.AddSYSEXRow(row);
-            ChangeService.UpdateSysExTable(sysEx);
+            SetSongSysEx("4 F0 7E 7F 09 01 F7");
             ChangeService.Commit();
             string path = Path.Combine(Path.GetTempPath(), "song-" + System.Guid.NewGuid() + ".scrl");
             FileSaver.SaveToCompressedBinaryFile(FileService.GetDb(), path);

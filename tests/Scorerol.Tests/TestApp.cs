@@ -76,6 +76,23 @@ namespace Scorerol.Tests
             util.ShortcutKeyCallBack.DoCmd(key, withCtrl);
         }
 
+        /// <summary>
+        /// Gives the song its SysEx, each as "track command" with the 1-based track, in order.
+        /// </summary>
+        protected static void SetSongSysEx(params string[] trackAndCommands)
+        {
+            MusicDb.SYSEXDataTable table = DisplayService.GetSysExTableCopy();
+            foreach (string trackAndCommand in trackAndCommands)
+            {
+                MusicDb.SYSEXRow row = table.NewSYSEXRow();
+                row.ORDER = table.Rows.Count;
+                row.TRACK_NUMBER = int.Parse(trackAndCommand.Split(' ')[0]);
+                row.CMD_STR = trackAndCommand.Substring(trackAndCommand.IndexOf(' ') + 1);
+                table.AddSYSEXRow(row);
+            }
+            ChangeService.UpdateSysExTable(table);
+        }
+
         protected static MusicDb.NOTERow AddNote(int track, int on, int off, int key, int velocity = 100)
         {
             MusicDb.NOTERow note = ChangeService.GetNewNoteForInsert(on, off - on, velocity, track, key, common.ChromaticType.Natural);

@@ -20,16 +20,7 @@ namespace Scorerol.Tests
             AddNote(3, 0, 144, 60);
             ChangeService.ChangeEffect(0, 100, 64, 0, 11);
             ChangeService.ChangeEffect(0, 200, 90, 0, -3);
-            MusicDb.SYSEXDataTable sysEx = DisplayService.GetSysExTableCopy();
-            foreach (int track in new[] { 1, 4 })
-            {
-                MusicDb.SYSEXRow row = sysEx.NewSYSEXRow();
-                row.ORDER = track;
-                row.TRACK_NUMBER = track;
-                row.CMD_STR = "F0 7E 7F 09 01 F7";
-                sysEx.AddSYSEXRow(row);
-            }
-            ChangeService.UpdateSysExTable(sysEx);
+            SetSongSysEx("1 F0 7E 7F 09 01 F7", "4 F0 7E 7F 09 01 F7");
             GeneralStatusService.SetSelectionData(new dataStore.settingDto.SelectRange() { IsScoreSelected = true, StartTiming = 0, EndTiming = 576, NoteEndNumber = 127 });
             GeneralStatusService.ComputeSelection();
             GeneralStatusService.SetCopyedRestlictToSelectedTr(false);
