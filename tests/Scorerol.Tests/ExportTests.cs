@@ -54,6 +54,7 @@ namespace Scorerol.Tests
             ChangeService.ChangeEffect(0, 576, 60, 0, -3);
             ChangeService.ChangeHarmoney(0, 2);
             ChangeService.ChangeMetronome(576, 3, 4);
+            ChangeService.ChangeHarmoney(576, -2);
             SetSongSysEx("3 F0 43 10 4C 00 00 7E 00 F7");
             ChangeService.Commit();
 
@@ -66,7 +67,7 @@ namespace Scorerol.Tests
             Assert.Equal(144, file.DeltaTicksPerQuarterNote);
             Assert.Equal(10, file.Tracks);
             List<string> conductor = file.Events[0].Select(describe).ToList();
-            Assert.Equal(new[] { "0 tempo 500000", "0 meter 4/4", "0 key 2 0", "576 tempo 1000000", "576 meter 3/4" },
+            Assert.Equal(new[] { "0 tempo 500000", "0 meter 4/4", "0 key 2 0", "576 tempo 1000000", "576 meter 3/4", "576 key -2 0" },
                 conductor.Where(e => e.Contains("tempo") || e.Contains("meter") || e.Contains("key")));
             Assert.Contains("0 on 1 60 100", conductor);
             Assert.Contains("144 off 1 60", conductor);

@@ -14,18 +14,9 @@ namespace Scorerol.util.converter.scrlToMIDI.signals
             ByteList.Add((byte)0xFF);
             ByteList.Add((byte)0x59);
             ByteList.Add((byte)0x02);
-            // The magnitude is written as a byte, so values outside 0..255 wrap.
-            ByteList.Add((byte)Math.Abs(harmoney));
-            // The last data byte is the mode flag, 0 for major and 1 for minor, and it is chosen
-            // from the sign of harmoney. For example, -3 gives FF 59 02 03 01.
-            if (harmoney >= 0)
-            {
-                ByteList.Add((byte)0x00);
-            }
-            else
-            {
-                ByteList.Add((byte)0x01);
-            }
+            // sf is a signed byte (negative for flats); the mode byte is 0, major.
+            ByteList.Add((byte)harmoney);
+            ByteList.Add((byte)0x00);
         }
         public override int GetPriority()
         {
