@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Forms;
 using Scorerol.dataStore;
+using Scorerol.dataStore.settingDto;
 using Scorerol.io.file;
 using Scorerol.service.generalStatus;
 using Scorerol.service.music;
@@ -40,6 +41,31 @@ namespace Scorerol.Tests
             Assert.Equal(100, other.VELOCITY);
             Assert.True(HistoryService.CanUndo());
             Assert.True(form.IsDisposed);
+
+            // A negative random range reaches the out-of-range box (ErrorWriter's WPF MessageBox,
+            // which Mono cannot load) and changes nothing.
+            form = new ValueChanger();
+            form.Show();
+            control<TextBox>(form, "valueBox").Text = "-5";
+            control<RadioButton>(form, "randomRadio").Checked = true;
+            System.IO.FileNotFoundException box = Assert.Throws<System.IO.FileNotFoundException>(() => form.AcceptButton.PerformClick());
+            Assert.StartsWith("PresentationFramework", box.FileName);
+            Assert.Equal(64, selected.VELOCITY);
+            form.Close();
+
+            // The tempo lane can only be set, and a selection dragged right to left is set from its left edge.
+            ChangeService.ChangeEffect(0, 576, 80, 0, -3);
+            ChangeService.Commit();
+            GeneralStatusService.SetSelectedEffect(GeneralStatusService.GetEventCatalog().Single(c => c.ControlNumber == -3));
+            GeneralStatusService.SetSelectionData(new SelectRange() { IsEffectSelected = true, StartTiming = 1152, EndTiming = 576 });
+            form = new ValueChanger();
+            form.Show();
+            Assert.Equal(new[] { false, false, false, true }, new[] { "addRadio", "multiplyRadio", "randomRadio", "fixRadio" }.Select(n => control<RadioButton>(form, n).Enabled));
+            Assert.True(control<RadioButton>(form, "fixRadio").Checked);
+            control<TextBox>(form, "valueBox").Text = "90";
+            form.AcceptButton.PerformClick();
+
+            Assert.Equal(new[] { "576 90" }, MidiService.GetTempo().Select(t => t.TIMING + " " + t.VALUE));
         }
 
         [Fact]

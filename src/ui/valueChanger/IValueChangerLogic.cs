@@ -28,8 +28,7 @@ namespace Scorerol.ui.valueChanger
 
         public void ChangeVelocity()
         {
-            // The range check accepts -127 to 127, while the message shows 0 to 127.
-            if (val > 127|val < -127)
+            if (val > 127|val < 0)
             {
                 string message = TextLoader.GetText("outOfRange");
                 message = string.Format(message, "0", "127");
@@ -119,7 +118,7 @@ namespace Scorerol.ui.valueChanger
                 return;
             }
 
-            Scorerol.dataStore.settingDto.SelectRange range = GeneralStatusService.GetSelectionData();
+            Scorerol.dataStore.settingDto.SelectRange range = GeneralStatusService.GetSelectionData().GetSortedSelectRange();
 
             // End timing is passed before start timing. Track 0 and control number -3 identify the
             // tempo event in ChangeEffect.
@@ -157,7 +156,7 @@ namespace Scorerol.ui.valueChanger
 					return;
 				}
 
-				Scorerol.dataStore.settingDto.SelectRange range = GeneralStatusService.GetSelectionData();
+				Scorerol.dataStore.settingDto.SelectRange range = GeneralStatusService.GetSelectionData().GetSortedSelectRange();
 				// Unlike tempo, the event is written to the currently selected track.
 				ChangeService.ChangeEffect(range.EndTiming, range.StartTiming, val, GeneralStatusService.GetSelectedTrackNumber(), controlNumber);
 				ChangeService.Commit();

@@ -39,6 +39,15 @@ namespace Scorerol.ui.valueChanger
             cancelButton.Text = TextLoader.GetText("cancelLabel");
             AcceptButton = okButton;
             CancelButton = cancelButton;
+
+            // Adding, multiplying and randomising apply to velocity only; tempo and controllers can only be set.
+            if (GeneralStatusService.GetSelectedEffect().ControlNumber != -1)
+            {
+                addRadio.Enabled = false;
+                multiplyRadio.Enabled = false;
+                randomRadio.Enabled = false;
+                fixRadio.Checked = true;
+            }
         }
 
         private void okButton_Click(object sender, EventArgs e)
