@@ -96,17 +96,21 @@ namespace Scorerol.Tests
                 int refreshed = 0;
                 VisualCallBackManager.CallBackFunc count = () => refreshed++;
                 VisualCallBackManager.Add(VisualCallBackManager.Keys.RefreshChSetting, count);
+                SettingSaver.SaveInstrument(new System.Collections.Generic.Dictionary<string, string>(SettingLoader.ReadInstrumentFileMapping()) { { "Stand-in MIDI Out 1", "GM.xls" } });
 
                 InstrumentSetting form = new InstrumentSetting();
                 form.Show();
                 DataGridView grid = control<DataGridView>(form, "portGrid");
                 Assert.Equal(new[] { "Stand-in MIDI Out 1", "Stand-in MIDI Out 2" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+                grid.Rows[0].Cells[1].Value = TextLoader.GetText("noInstrumentFile");
                 grid.Rows[1].Cells[1].Value = "GM.xls";
                 form.AcceptButton.PerformClick();
                 VisualCallBackManager.Remove(VisualCallBackManager.Keys.RefreshChSetting, count);
 
                 Assert.Equal("GM.xls", SettingLoader.ReadInstrumentFileMapping()["Stand-in MIDI Out 2"]);
                 Assert.False(SettingLoader.ReadInstrumentFileMapping().ContainsKey("Stand-in MIDI Out 1"));
+                // The shipped mapping of a port that is not connected stays.
+                Assert.Equal("GM.xls", SettingLoader.ReadInstrumentFileMapping()["Microsoft GS Wavetable Synth"]);
                 Assert.Equal(1, refreshed);
             }
         }

@@ -55,13 +55,18 @@ namespace Scorerol.ui.instrumentSetting
 
         private void okButton_Click(object sender, EventArgs e)
         {
-            Dictionary<string, string> mapping = new Dictionary<string, string>();
+            // Ports not listed now (unplugged for the moment) keep their entries.
+            Dictionary<string, string> mapping = SettingLoader.ReadInstrumentFileMapping();
             foreach (DataGridViewRow row in portGrid.Rows)
             {
                 string file = (string)row.Cells[1].Value;
                 if (file != noFile)
                 {
                     mapping[(string)row.Cells[0].Value] = file;
+                }
+                else
+                {
+                    mapping.Remove((string)row.Cells[0].Value);
                 }
             }
             SettingSaver.SaveInstrument(mapping);
