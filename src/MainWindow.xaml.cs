@@ -274,6 +274,7 @@ namespace Scorerol
             VisualCallBackManager.Invoke(VisualCallBackManager.Keys.RefreshHScroll);
             VisualCallBackManager.Invoke(VisualCallBackManager.Keys.RefreshChSetting);
             VisualCallBackManager.Invoke(VisualCallBackManager.Keys.RefreshEditTool);
+            VisualCallBackManager.Invoke(VisualCallBackManager.Keys.RefreshTempo);
             GeneralStatusService.SetOpendFilePath(null);
         }
 
@@ -499,6 +500,7 @@ namespace Scorerol
                     VisualCallBackManager.Invoke(VisualCallBackManager.Keys.RefreshHScroll);
                     VisualCallBackManager.Invoke(VisualCallBackManager.Keys.RefreshChSetting);
                     VisualCallBackManager.Invoke(VisualCallBackManager.Keys.RefreshEditTool);
+                    VisualCallBackManager.Invoke(VisualCallBackManager.Keys.RefreshTempo);
                     GeneralStatusService.SetOpendFilePath(path);
                     HistoryService.SetfileClosable(true);
                 }

@@ -92,6 +92,8 @@ namespace Scorerol.ui.ribbonBar
             // 編集ツールの表示を更新
             this.RefreshEditTools();
 
+            // The tempo box shows the song's initial tempo from the start.
+            this.NotifyTempoChange();
         }
 
         /// <summary>
