@@ -84,6 +84,10 @@ namespace Scorerol.Tests
             GeneralStatusService.ComputeSelection();
             Assert.Empty(SelectService.GetSelectedNote());
             Assert.Equal(new[] { "0:100:64" }, SelectService.getSelectedEffect().Select(e => e.TRACK_NUMBER + ":" + e.TIMING + ":" + e.VALUE));
+            // Without the track restriction: that controller on every track, and no other.
+            GeneralStatusService.GetSelectionData().RestrictToSelectedTr = false;
+            GeneralStatusService.ComputeSelection();
+            Assert.Equal(new[] { "0:100:64", "1:150:30" }, SelectService.getSelectedEffect().Select(e => e.TRACK_NUMBER + ":" + e.TIMING + ":" + e.VALUE).OrderBy(e => e));
 
             // The ruler selects every kind of effect of the track; a zero-width range selects nothing.
             selectColumn(0, 300, true);

@@ -47,7 +47,7 @@ namespace Scorerol.service.generalStatus {
 
         static public void SelectEffect(int startTiming, int endTiming, int startVal, int endVal, bool restlictToSelectedTrack, int trackNum, int effectNum, bool selectAllEffType) {
             var query = Scorerol.dataStore.StaticStore.DbInstance.EFFECT.Where(
-                eff => ((((((eff.TRACK_NUMBER == trackNum) && ((eff.EFFECT_NUMBER == effectNum) || selectAllEffType)) || (!restlictToSelectedTrack || ((eff.EFFECT_NUMBER == -3) && (effectNum == -3)))) && ((eff.TIMING >= startTiming) && (eff.TIMING < endTiming))) && (eff.VALUE >= startVal)) && (eff.VALUE <= endVal))
+                eff => (((((eff.TRACK_NUMBER == trackNum) || (!restlictToSelectedTrack || ((eff.EFFECT_NUMBER == -3) && (effectNum == -3)))) && ((eff.EFFECT_NUMBER == effectNum) || selectAllEffType) && ((eff.TIMING >= startTiming) && (eff.TIMING < endTiming))) && (eff.VALUE >= startVal)) && (eff.VALUE <= endVal))
                 );
             foreach (var n in query) {
                 n.IS_SELECTED = true;
