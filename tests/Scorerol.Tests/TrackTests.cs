@@ -53,6 +53,9 @@ namespace Scorerol.Tests
             Assert.Equal(new[] { 0 }, PlayService.GetNoteOnCache(0, mute).Select(n => n.TRACK_NUMBER));
             Assert.Equal(new[] { 0 }, PlayService.GetNoteOffCache(0, mute).Select(n => n.TRACK_NUMBER));
             Assert.Empty(PlayService.GetEffectCache(0, mute));
+            // Tempo, kept on track 0, plays for all tracks even with track 0 muted.
+            ChangeService.ChangeEffect(0, 200, 90, 0, -3);
+            Assert.Equal(new[] { -3 }, PlayService.GetEffectCache(0, new List<int>() { 0, 2 }).Select(e => e.EFFECT_NUMBER));
         }
     }
 }

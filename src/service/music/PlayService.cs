@@ -65,9 +65,10 @@ namespace Scorerol.service.music
         {
             var targetTiming = currentTiming + TARGET_TIMING;
             // Effects use the same window as note-ons, including the tempo changes that playback
-            // applies.
+            // applies. Tempo (-3) is stored on track 0 but applies to all tracks, so no mute
+            // leaves it out.
             var queryResult = ((EFFECTDataTable)StaticStore.DbInstance.EFFECT.Copy()).Where(eff => eff.TIMING > currentTiming - TARGET_TIMING && eff.TIMING < targetTiming + 2000
-                                                            && !muteList.Contains(eff.TRACK_NUMBER));
+                                                            && (!muteList.Contains(eff.TRACK_NUMBER) || eff.EFFECT_NUMBER == -3));
             return queryResult.ToList();
         }
 
