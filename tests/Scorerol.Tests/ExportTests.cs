@@ -81,6 +81,8 @@ namespace Scorerol.Tests
                 // At one tick a note ends before the next one starts.
                 "576 on 4 67 90", "720 off 4 67", "720 on 4 67 91", "864 off 4 67",
             }, file.Events[2].Select(describe).Where(e => !e.Contains("Meta") && !e.Contains("EndTrack")));
+            // Each track names its port in a device name meta event (FF 09).
+            Assert.Equal("Stand-in MIDI Out 1", file.Events[2].OfType<TextEvent>().Single(e => e.MetaEventType == MetaEventType.DeviceName).Text);
         }
     }
 }

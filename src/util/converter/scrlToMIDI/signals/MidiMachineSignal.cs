@@ -12,9 +12,9 @@ namespace Scorerol.util.converter.scrlToMIDI.signals {
       foreach(char i in c) {
         bs.Add((byte)i);
       }
-      // Meta event: 0xFF, type 8, a one-byte length, then one byte per character.
+      // Device name meta event: 0xFF, type 9, a one-byte length, then one byte per character.
       ByteList.Add(255);
-      ByteList.Add(8);
+      ByteList.Add(9);
       // The length is cast to byte; a name of 256 characters is written with length 0.
       ByteList.Add((byte)c.Length);
       ByteList.AddRange(bs);
