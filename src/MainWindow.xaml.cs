@@ -519,7 +519,7 @@ namespace Scorerol
         private void RibbonWindow_Drop(object sender, DragEventArgs e)
         {            
             string[] paths = e.Data.GetData(DataFormats.FileDrop) as string[];
-            if (paths != null && (paths[0].EndsWith("scrl")))
+            if (paths != null && (paths[0].ToLower().EndsWith("scrl")))
             {
                 if (isDestoroyableInClosing()) { 
                 openFile(paths[0]);
@@ -542,7 +542,9 @@ namespace Scorerol
                 {
                     case MessageBoxResult.Yes:
                         save();
-                        fileClosable = true;
+                        // Closable only if the save went through; a cancelled, declined or
+                        // failed save keeps the window and the song.
+                        fileClosable = HistoryService.IsfileClosable();
                         break;
                     case MessageBoxResult.No:
                         fileClosable = true;
