@@ -189,7 +189,7 @@ namespace Scorerol.ui.ribbonBar
             this.effectMenu.Header = TextLoader.GetText("effectRegistryMenu");
 
             // 再生ボタン
-            this.playButton.Label = TextLoader.GetText("playButton");
+            this.playButton.Label = TextLoader.GetText(MusicPlayer.IsPlaying ? "temporaryStopButton" : "playButton");
             this.stopButton.Label = TextLoader.GetText("stopButton");
             this.playFromStartButton.Label = TextLoader.GetText("playFromStartButton");
 
@@ -331,15 +331,14 @@ namespace Scorerol.ui.ribbonBar
                 textBox.SelectionStart = textBox.Text.Length;
             }
 
-            // The model receives the value parsed before the resets above, so a value over 300
-            // typed here still goes to ChangeInitTempo, and so does an unparsable entry that the
-            // checks turned into a number. The AppModel check skips the model while it is not yet
-            // set.
+            // The model receives the box's value after the resets above, so a value over 300,
+            // 0 or a negative one never reaches ChangeInitTempo. The AppModel check skips the
+            // model while it is not yet set.
             if (res && StaticStore.AppModel != null)
             {
                 // This call is made on every keystroke but is not committed; only losing focus
                 // commits it, so a single edit becomes a single undo step.
-                ChangeService.ChangeInitTempo(value);
+                ChangeService.ChangeInitTempo(int.Parse(textBox.Text));
             }
         }
 
