@@ -46,6 +46,11 @@ namespace Scorerol.io.file.common {
                 // シート数分テーブルに内容を格納する
                 foreach (System.Data.DataRow row in sheetDataTable.Rows) {
                     string sheetPath = row["TABLE_NAME"].ToString();
+                    // Jet lists a sheet as "name$", quoted when the name has spaces. Only the
+                    // requested sheet is read.
+                    if (sheetPath.Trim('\'') != sheetName + "$") {
+                        continue;
+                    }
                     string columnList = "";
                     for (int i = 0; i < columns.Length; i++) {
                         columnList += columns[i];

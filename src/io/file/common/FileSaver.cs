@@ -46,9 +46,9 @@ namespace Scorerol.io.file.common {
         }
 
         public static void SaveToBinaryFile(byte[] bs, string filePath) {
-            FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write);
-            fs.Write(bs, 0, bs.Length);
-            fs.Close();
+            using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write)) {
+                fs.Write(bs, 0, bs.Length);
+            }
         }
     }
 }
