@@ -75,6 +75,12 @@ namespace Scorerol.wave
             this.waveBuffer = null;
         }
 
+        /// <summary>A player dropped while it still plays stops the sound and unpins its buffer.</summary>
+        ~WavePlayer()
+        {
+            this.StopWaveSound();
+        }
+
         private GCHandle gcHandle;
         private byte[] waveBuffer;
     }

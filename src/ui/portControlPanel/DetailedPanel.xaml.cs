@@ -431,6 +431,7 @@ namespace Scorerol.ui.portControlPanel
 					TextChange change = e.Changes.ToList<TextChange>()[0];
 					textBox.Text = textBox.Text.Remove(change.Offset, change.AddedLength);
 					textBox.SelectionStart = textBox.Text.Length;
+					int.TryParse(textBox.Text, out val);
 				}
 
 				//正負がなければプラスをつける

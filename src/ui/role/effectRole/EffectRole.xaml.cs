@@ -27,6 +27,9 @@ namespace Scorerol.ui.role.effectRole {
         private void ContentControl_Loaded(object sender, RoutedEventArgs e) {
             VisualCallBackManager.Add(VisualCallBackManager.Keys.RefreshEditMode, RefreshEditMode);
             helper = new EffectWriter(cnv);
+            if (dispatcherTimer != null) {
+                dispatcherTimer.Stop();
+            }
             dispatcherTimer = new DispatcherTimer(DispatcherPriority.Input);
             dispatcherTimer.Interval =new TimeSpan(0,0,0,0,20);
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);

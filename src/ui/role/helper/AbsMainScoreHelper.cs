@@ -76,6 +76,11 @@ namespace Scorerol.ui.role.helper
             LightUIMaker.Return(SelectRectList);
             LightUIMaker.Return(NoteList);
             LightUIMaker.Return(GridLineList);
+            // The pool hands these out again as other rectangles, so the click handler goes first.
+            foreach (LRectangle rect in RectEffectList)
+            {
+                rect.MouseLeftButtonDown -= changeBarSetting;
+            }
             LightUIMaker.Return(RectEffectList);
             LightUIMaker.Return(WritingNoteList);
             LightUIMaker.Return(SelectedLineList);
@@ -460,6 +465,11 @@ namespace Scorerol.ui.role.helper
                 // The converted timing, not a pixel x, is passed; ConvertXToBar compares its
                 // argument with bar timings.
                 BARRow bar = ConvertXToBar(timing);
+                // Past the last displayed bar there is no bar to highlight.
+                if (bar == null)
+                {
+                    return;
+                }
                 double xbar = ConvertTimingToX(bar.START_TIMING);
                 LRectangle rect = new LRectangle(xbar, 0, cnv.ActualWidth - xbar, cnv.ActualHeight, 0.5, ColorSetting.BarSettingChangeEffectClororBrush);
                 // Clicking the highlight applies the pending key or meter change at the clicked

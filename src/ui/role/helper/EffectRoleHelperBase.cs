@@ -140,8 +140,9 @@ namespace Scorerol.ui.role.helper{
 		private void computeEffetctLine(){
 			if(GeneralStatusService.GetSelectedEffect().ControlNumber!=-1){
 				List<MusicDb.EFFECTRow> effectList=DisplayService.GetEffects(GeneralStatusService.GetSelectedTrackNumber(),GeneralStatusService.GetSelectedEffect().ControlNumber,(int)GeneralStatusService.GetTimingLeft(),(int)GeneralStatusService.GetTimingRight());
-				// Each segment needs a following event for its end, so the last event draws
-				// nothing and a list of one or zero draws nothing at all.
+				// Each segment needs a following event for its end, so the last event draws no
+				// line and a list of one or zero draws no line at all; a selected event is marked
+				// at its own X, the last one after the loop.
 				for(int i=0;i < effectList.Count-1;i++){
 					MusicDb.EFFECTRow beforeEffect=effectList[i];
 					MusicDb.EFFECTRow afterEffect=effectList[i+1];
@@ -160,9 +161,15 @@ namespace Scorerol.ui.role.helper{
 					EffectLineList.Add(middleLine);
 					
 					if(beforeEffect.IS_SELECTED){
-						LLine selLine=LightUIMaker.getLine(middleX-2,y,middleX+2,y,ColorSetting.EffectBrush,5);
+						LLine selLine=LightUIMaker.getLine(startX-2,y,startX+2,y,ColorSetting.EffectBrush,5);
 						EffectLineList.Add(selLine);
 					}
+				}
+				if(effectList.Count>0&&effectList[effectList.Count-1].IS_SELECTED){
+					MusicDb.EFFECTRow lastEffect=effectList[effectList.Count-1];
+					double lastX=ConvertTimingToX(lastEffect.TIMING);
+					double lastY=convertValueToY(lastEffect.VALUE,maxValue);
+					EffectLineList.Add(LightUIMaker.getLine(lastX-2,lastY,lastX+2,lastY,ColorSetting.EffectBrush,5));
 				}
 			}
 		}

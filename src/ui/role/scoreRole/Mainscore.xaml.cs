@@ -46,6 +46,11 @@ namespace Scorerol.ui.role.scoreRole {
             helper = new Scorerol.ui.role.helper.MainScoreWriter(scoreCanvas);
             helper.RewriteAll();
             RefreshVerticalScrollBar();
+            if (importantDispTimer != null) {
+                importantDispTimer.Stop();
+                normalDispTimer.Stop();
+                dispatcherTimerForMouseUp.Stop();
+            }
             importantDispTimer = new DispatcherTimer(DispatcherPriority.DataBind);
             importantDispTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
             importantDispTimer.Tick += new EventHandler(dispatcherTimer_Tick);
@@ -85,9 +90,9 @@ namespace Scorerol.ui.role.scoreRole {
         }
 
         private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e) {
-            if (this.IsLoaded) {
-                double old = scoreCanvas.ActualWidth;
-                double oldH = scoreCanvas.ActualHeight;
+            if (this.IsLoaded && e.PreviousSize.Width > 0 && e.PreviousSize.Height > 0 && e.NewSize.Width > 0 && e.NewSize.Height > 0) {
+                double old = e.PreviousSize.Width;
+                double oldH = e.PreviousSize.Height;
                 System.Windows.Size newSize = e.NewSize;
                 GeneralStatusService.setTimingScope((GeneralStatusService.GetTimingScope()) * (scoreCanvas.ActualWidth / old));
                 helper.WhiteKeyScope = helper.WhiteKeyScope * (scoreCanvas.ActualHeight / oldH);

@@ -30,7 +30,7 @@ namespace Scorerol.ui.role.helper.lightUI{
             if (labelList.Count > 0) {
                 label = labelList[labelList.Count - 1];
                 label.Content = content;
-                label.FontSize = 13;
+                label.FontSize = fontSize;
                 Matrix m = new Matrix();
                 m.Translate(x, y);
                 label.RenderTransform = new MatrixTransform(m);
@@ -39,7 +39,7 @@ namespace Scorerol.ui.role.helper.lightUI{
             if (label == null) {
                 label = new Label();
                 label.Content = content;
-                label.FontSize = 13;
+                label.FontSize = fontSize;
                 Matrix m = ((MatrixTransform)label.RenderTransform).Matrix;
                 m.Translate(x, y);
                 label.RenderTransform = new MatrixTransform(m);
