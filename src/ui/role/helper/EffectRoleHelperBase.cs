@@ -141,8 +141,7 @@ namespace Scorerol.ui.role.helper{
 			if(GeneralStatusService.GetSelectedEffect().ControlNumber!=-1){
 				List<MusicDb.EFFECTRow> effectList=DisplayService.GetEffects(GeneralStatusService.GetSelectedTrackNumber(),GeneralStatusService.GetSelectedEffect().ControlNumber,(int)GeneralStatusService.GetTimingLeft(),(int)GeneralStatusService.GetTimingRight());
 				// Each segment needs a following event for its end, so the last event draws no
-				// line and a list of one or zero draws no line at all; a selected event is marked
-				// at its own X, the last one after the loop.
+				// line and a list of one or zero draws no line at all.
 				for(int i=0;i < effectList.Count-1;i++){
 					MusicDb.EFFECTRow beforeEffect=effectList[i];
 					MusicDb.EFFECTRow afterEffect=effectList[i+1];
@@ -159,17 +158,15 @@ namespace Scorerol.ui.role.helper{
 					double middleEndY=convertValueToY(afterEffect.VALUE,maxValue);
 					LLine middleLine=LightUIMaker.getLine(middleX,middleStartY,middleX,middleEndY,ColorSetting.EffectBrush,1);
 					EffectLineList.Add(middleLine);
-					
-					if(beforeEffect.IS_SELECTED){
-						LLine selLine=LightUIMaker.getLine(startX-2,y,startX+2,y,ColorSetting.EffectBrush,5);
+				}
+				// Every selected event, the last one included, is marked at its own point.
+				foreach(MusicDb.EFFECTRow effect in effectList){
+					if(effect.IS_SELECTED){
+						double x=ConvertTimingToX(effect.TIMING);
+						double y=convertValueToY(effect.VALUE,maxValue);
+						LLine selLine=LightUIMaker.getLine(x-2,y,x+2,y,ColorSetting.EffectBrush,5);
 						EffectLineList.Add(selLine);
 					}
-				}
-				if(effectList.Count>0&&effectList[effectList.Count-1].IS_SELECTED){
-					MusicDb.EFFECTRow lastEffect=effectList[effectList.Count-1];
-					double lastX=ConvertTimingToX(lastEffect.TIMING);
-					double lastY=convertValueToY(lastEffect.VALUE,maxValue);
-					EffectLineList.Add(LightUIMaker.getLine(lastX-2,lastY,lastX+2,lastY,ColorSetting.EffectBrush,5));
 				}
 			}
 		}
