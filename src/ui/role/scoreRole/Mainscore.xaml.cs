@@ -94,8 +94,8 @@ namespace Scorerol.ui.role.scoreRole {
                 double old = e.PreviousSize.Width;
                 double oldH = e.PreviousSize.Height;
                 System.Windows.Size newSize = e.NewSize;
-                GeneralStatusService.setTimingScope((GeneralStatusService.GetTimingScope()) * (scoreCanvas.ActualWidth / old));
-                helper.WhiteKeyScope = helper.WhiteKeyScope * (scoreCanvas.ActualHeight / oldH);
+                GeneralStatusService.setTimingScope((GeneralStatusService.GetTimingScope()) * (newSize.Width / old));
+                helper.WhiteKeyScope = helper.WhiteKeyScope * (newSize.Height / oldH);
             }
         }
         #endregion
